@@ -97,8 +97,8 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 int fiyear = (int)(object)processParameters.Item("FinancialYear").Value;
 
                 // Agencies are split by source system: non-VMPro rows give numeric ids for the MI
-                // query, VMPro rows give quoted codes for the VMPro query. Both lists keep a
-                // trailing comma.
+                // query, VMPro rows give quoted codes for the VMPro query. The trailing comma of
+                // both lists is trimmed after the loop.
                 if (tmAgencyView != null && tmAgencyView.Count != 0)
                 {
                     for (int indAgency = 0; indAgency < tmAgencyView.Count; indAgency++)
@@ -117,6 +117,8 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                             vTAgencies = vTAgencies + "'" + tmAgencyView[indAgency].Row[1].ToString().Replace("'", "''") + "',";
                         }
                     }
+                    tagencies = tagencies.TrimEnd(',');
+                    vTAgencies = vTAgencies.TrimEnd(',');
 
                 }
 
