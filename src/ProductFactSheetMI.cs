@@ -146,6 +146,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
               
                 dtProductDetail = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "ProductData");
                 dsFactSheetData.Tables.Add(dtProductDetail);
+                DecryptBrochureToView(dtProductDetail.Select("BrocName IS NOT NULL AND BrocName <> ''"), brochurePath, decryptedPath);
 
                 sqlFilter.Length = 0;
                 sqlFilter.Append("SELECT P.ProdID, G.ProdGrouName ");
@@ -361,8 +362,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
 
         /// <summary>
         /// Deletes any earlier decrypted copy of each brochure, then decrypts the brochure from
-        /// brochurePath into decryptedPath under the same file name. No caller of this method
-        /// appears in the code shown.
+        /// brochurePath into decryptedPath under the same file name.
         /// </summary>
         private void DecryptBrochureToView(DataRow[] selectedBrochures, string brochurePath, string decryptedPath)
         {
@@ -373,12 +373,12 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
             {
                 objEncDec = new SecurityMI();
 
-                // A trailing backslash is added so that plain concatenation with BrocName gives a
-                // valid file path.
-                if (!brochurePath.EndsWith("\\"))
-                    brochurePath = brochurePath + "\\";
-                if (!decryptedPath.EndsWith("\\"))
-                    decryptedPath = decryptedPath + "\\";
+                // A trailing directory separator is added so that plain concatenation with
+                // BrocName gives a valid file path.
+                if (!brochurePath.EndsWith(System.IO.Path.DirectorySeparatorChar))
+                    brochurePath = brochurePath + System.IO.Path.DirectorySeparatorChar;
+                if (!decryptedPath.EndsWith(System.IO.Path.DirectorySeparatorChar))
+                    decryptedPath = decryptedPath + System.IO.Path.DirectorySeparatorChar;
 
                 foreach (DataRow drBroc in selectedBrochures)
                 {
