@@ -1,5 +1,6 @@
 -- A few rows for the example: one group of two members with two MI policies (one unit-linked),
--- one VMPro (LIC) policy, and two products of one insurer, one with a brochure.
+-- one VMPro (LIC) policy, and two products of one insurer, one with a brochure. The MI premiums
+-- fall due in the financial year from 1 April 2026.
 INSERT INTO UXInsuMast VALUES (1, 'Sunrise Life Insurance', 'SLI');
 INSERT INTO UCBranMast VALUES (1, 'Main Branch');
 INSERT INTO UCSaleChanMast VALUES (1, 1, 'Direct');
