@@ -63,13 +63,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             Execute(conn, "CREATE TABLE " + tableName + " (" + string.Join(", ", fieldDefinitions) + ")");
 
+            string insertSql = "INSERT INTO " + tableName + " ([" + string.Join("], [", fieldNames) + "]) VALUES (" + string.Join(", ", parameterNames) + ")";
             foreach (DataRowView keyRow in keyView)
             {
                 object[] values = new object[keyColumns.Length];
                 for (int i = 0; i < keyColumns.Length; i++)
                     values[i] = keyRow[keyColumns[i]];
 
-                Execute(conn, "INSERT INTO " + tableName + " ([" + string.Join("], [", fieldNames) + "]) VALUES (" + string.Join(", ", parameterNames) + ")", parameterNames, values);
+                Execute(conn, insertSql, parameterNames, values);
             }
             return tableName;
         }
