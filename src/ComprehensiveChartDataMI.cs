@@ -162,16 +162,19 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                     vmpJoinPart.Append("(");
                     vmpsJoinPart.Append(" INNER JOIN [" + tempDBPath + "].TempInsurer AS TI ON I.InsuID = TI.IDFld)");
 
-                    for (int i = 0; i < insurerView.Count; i++)
+                    if (showLicData)
                     {
-                        if (Convert.ToInt16(insurerView[i].Row["LookUpID"].ToString()) == 0)
+                        for (int i = 0; i < insurerView.Count; i++)
                         {
-                            showLicData = true;
-                            break;
+                            if (Convert.ToInt16(insurerView[i].Row["LookUpID"].ToString()) == 0)
+                            {
+                                showLicData = true;
+                                break;
 
+                            }
+                            else
+                                showLicData = false;
                         }
-                        else
-                            showLicData = false;
                     }
                 }
 

@@ -85,13 +85,14 @@ namespace BackEnd.Tests
         }
 
         [Theory]
-        [InlineData("TempBranchTable", new[] { 2 }, "P-102", false)]
-        [InlineData("TempSaleChnlTable", new[] { 1 }, "P-101", true)]
-        [InlineData("TempInsurerTable", new[] { 1 }, "P-101|P-102", false)]
-        [InlineData("TempInsurerTable", new[] { 0, 1 }, "P-101|P-102", true)]
-        public void ABranchSalesChannelOrInsurerFilterKeepsItsPoliciesAndDecidesOnLicData(string filter, int[] ids, string miPolicies, bool licData)
+        [InlineData("TempBranchTable", new[] { 2 }, "P-102", true, false)]
+        [InlineData("TempSaleChnlTable", new[] { 1 }, "P-101", true, true)]
+        [InlineData("TempInsurerTable", new[] { 1 }, "P-101|P-102", true, false)]
+        [InlineData("TempInsurerTable", new[] { 0, 1 }, "P-101|P-102", true, true)]
+        [InlineData("TempInsurerTable", new[] { 0, 1 }, "P-101|P-102", false, false)]
+        public void ABranchSalesChannelOrInsurerFilterKeepsItsPoliciesAndDecidesOnLicData(string filter, int[] ids, string miPolicies, bool showLicData, bool licData)
         {
-            DataSet report = Run(filter, View("LookUpID", ids.Cast<object>().ToArray()));
+            DataSet report = Run(filter, View("LookUpID", ids.Cast<object>().ToArray()), "ShowLicData", showLicData);
 
             Assert.Equal(miPolicies, Values(report.Tables["outputData"], "PoliNumb"));
             Assert.Equal(miPolicies, Values(report.Tables["PremiumCalendarData"], "PoliNumb"));
