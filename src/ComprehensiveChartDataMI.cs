@@ -104,6 +104,9 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                     }
                     vmproAgentIDs = vmproAgentIDs.TrimEnd(',');
                     agentIDs = agentIDs.TrimEnd(',');
+                    // An empty list becomes NULL, so agencies of the other system alone match no policy.
+                    if (vmproAgentIDs == "") vmproAgentIDs = "NULL";
+                    if (agentIDs == "") agentIDs = "NULL";
                 }
 
                 if (branView != null && branView.Count != 0)

@@ -119,8 +119,9 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                         }
                     }
                     // Drops the trailing comma, so "12,34," becomes "12,34". If no row parsed,
-                    // agencyIn stays empty and no agency filter is applied.
+                    // agencyIn is NULL, so the agency filter matches no policy.
                     if (agencyIn.Length > 0) agencyIn = agencyIn.Trim().Substring(0, agencyIn.Length - 1);
+                    else agencyIn = "NULL";
                 }
                 if (tempTableBranchDataView != null && tempTableBranchDataView.Count != 0)
                 {

@@ -72,16 +72,19 @@ namespace BackEnd.Tests
             Assert.Equal(vmproPolicies, Values(report.Tables["PremiumCalendarDataVMPro"], "PoliNumb"));
         }
 
-        [Fact]
-        public void SplitsTheAgenciesIntoMIIdsAndVMProCodes()
+        [Theory]
+        [InlineData(new[] { "MI,7", "VMPro,AG2" }, "P-101", "L-4")]
+        [InlineData(new[] { "VMPro,AG2" }, "", "L-4")]
+        [InlineData(new[] { "MI,7" }, "P-101", "")]
+        public void SplitsTheAgenciesIntoMIIdsAndVMProCodes(string[] agencies, string miPolicies, string vmproPolicies)
         {
             AddLicPolicy("L-4", 3, "AG2", "I", "Y", YearStart);
 
-            DataSet report = Run("TempAgencyTable", Agencies("MI,7", "VMPro,AG2"));
+            DataSet report = Run("TempAgencyTable", Agencies(agencies));
 
-            Assert.Equal("P-101", Values(report.Tables["outputData"], "PoliNumb"));
-            Assert.Equal("P-101", Values(report.Tables["PremiumCalendarData"], "PoliNumb"));
-            Assert.Equal("L-4", Values(report.Tables["PremiumCalendarDataVMPro"], "PoliNumb"));
+            Assert.Equal(miPolicies, Values(report.Tables["outputData"], "PoliNumb"));
+            Assert.Equal(miPolicies, Values(report.Tables["PremiumCalendarData"], "PoliNumb"));
+            Assert.Equal(vmproPolicies, Values(report.Tables["PremiumCalendarDataVMPro"], "PoliNumb"));
         }
 
         [Theory]

@@ -91,12 +91,14 @@ namespace BackEnd.Tests
             Assert.Equal("In force|Spouse", Values(report.Tables["AllModesData"], "ListFielText"));
         }
 
-        [Fact]
-        public void AnMIAgencyFilterLimitsThePolicyData()
+        [Theory]
+        [InlineData(new[] { "MI,7", "VMPro,8" }, "P-101")]
+        [InlineData(new[] { "VMPro,8" }, "")]
+        public void AnMIAgencyFilterLimitsThePolicyData(string[] agencies, string policies)
         {
-            DataSet report = Run("TempAgencyTable", Agencies("MI,7", "VMPro,8"));
+            DataSet report = Run("TempAgencyTable", Agencies(agencies));
 
-            Assert.Equal("P-101", Values(report.Tables["PolicyData"], "PoliNumb"));
+            Assert.Equal(policies, Values(report.Tables["PolicyData"], "PoliNumb"));
             Assert.Equal("101|102", Values(report.Tables["RiderData"], "PoliKey"));
         }
 
