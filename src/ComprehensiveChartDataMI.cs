@@ -83,7 +83,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 grouView = (DataView)processParameters.Item("TempCustomerGroupTable").Value;
                 policyholderView = (DataView)processParameters.Item("TempPolicyHolderTable").Value;
                 policyStatusView = (DataView)processParameters.Item("TempPolicyStatus").Value;                
-				cashFlowDate = Convert.ToDateTime(processParameters.Item("CashFlowDate").Value).ToString("dd/MMM/yyyy");
+				cashFlowDate = Convert.ToDateTime(processParameters.Item("CashFlowDate").Value).ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
                 #endregion
 

@@ -108,10 +108,10 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
             try
             {
 				tempDBPath = System.Configuration.ConfigurationManager.AppSettings["TempDBPath"].ToString();
-                navUpToDate = Convert.ToDateTime(navUpToDate).ToString("dd/MMM/yyyy");
+                navUpToDate = Convert.ToDateTime(navUpToDate).ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
                 if (tranDateUpTo.Trim() == "") 
-					 tranDateUpTo = DateTime.Today.ToString("dd/MMM/yyyy");
+					 tranDateUpTo = DateTime.Today.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
 				DropTempTable(conn, tempDBPath, newTableName);
                 #region Create query

@@ -161,7 +161,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 sqlFilter.Append("FROM ((UXFundMast F INNER JOIN UXProdFundMapp P ON F.FundID = P.FundID) ");
                 // Fund charges are limited to the rows in effect today. The left join keeps funds
                 // with no current charge row, and their M columns come back null.
-                sqlFilter.Append("LEFT JOIN [SELECT * FROM UXFundManaChar WHERE #" + DateTime.Today.ToString("dd/MMM/yyyy") + "# ");
+                sqlFilter.Append("LEFT JOIN [SELECT * FROM UXFundManaChar WHERE #" + DateTime.Today.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# ");
                 sqlFilter.Append("BETWEEN CharStarDate AND CharEndDate]. AS M ON (P.FundID = M.FundID AND P.ProdID = M.ProdID))");
                 sqlFilter.Append(prodInString);
                 dtProductDetail2 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "FundData");
@@ -207,7 +207,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 // Allocation, admin and mortality charges are also restricted to the period
                 // covering today's date. The WHERE clause comes after prodInString so the join
                 // stays inside FROM.
-                sqlFilter.Append(" WHERE #" + DateTime.Today.ToString("dd/MMM/yyyy") + "# BETWEEN P.CharStarDate AND P.CharEndDate");
+                sqlFilter.Append(" WHERE #" + DateTime.Today.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# BETWEEN P.CharStarDate AND P.CharEndDate");
                 dtProductDetail6 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "PremiumAllocationCharges");
                 dsFactSheetData.Tables.Add(dtProductDetail6);
 
@@ -217,7 +217,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 sqlFilter.Append("FROM ((UXPoliAdmiChar As P INNER JOIN UXProdMast AS PR ON P.ProdID = PR.ProdID)");
                 sqlFilter.Append("INNER JOIN UXInsuMast I ON PR.InsuID = I.InsuID) ");
                 sqlFilter.Append(prodInString);
-                sqlFilter.Append(" WHERE #" + DateTime.Today.ToString("dd/MMM/yyyy") + "# BETWEEN P.CharStarDate AND P.CharEndDate");
+                sqlFilter.Append(" WHERE #" + DateTime.Today.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# BETWEEN P.CharStarDate AND P.CharEndDate");
                 DataTable dtProductDetail7 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "PolicyAdminCharges");
                 dsFactSheetData.Tables.Add(dtProductDetail7);
 
@@ -229,7 +229,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 // Only mortality rows with Remark 'A' are included.
                 sqlFilter.Append(prodInString + " WHERE P.Remark = 'A'");
 
-                sqlFilter.Append(" AND #" + DateTime.Today.ToString("dd/MMM/yyyy") + "# BETWEEN P.CharStarDate AND P.CharEndDate");
+                sqlFilter.Append(" AND #" + DateTime.Today.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# BETWEEN P.CharStarDate AND P.CharEndDate");
                 DataTable dtProductDetail8 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "MortalityCharges");
                 dsFactSheetData.Tables.Add(dtProductDetail8);
 
