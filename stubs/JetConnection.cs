@@ -15,9 +15,8 @@ namespace AccessStandIn
         /// </summary>
         internal HashSet<string> AttachedDatabases = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
-        public override void Open()
+        public JetConnection()
         {
-            base.Open();
             CreateFunction("CStr", (object value) => IsNull(value) ? null : Convert.ToString(value, CultureInfo.CurrentCulture));
             CreateFunction("Int", (object value) => IsNull(value) ? null : (object)(long)Math.Floor(Convert.ToDouble(value, CultureInfo.CurrentCulture)));
             CreateFunction("Len", (string text) => text == null ? null : (object)text.Length);
@@ -25,7 +24,11 @@ namespace AccessStandIn
             CreateFunction("Right", (string text, int length) => text?.Substring(text.Length - Math.Min(length, text.Length)));
             CreateFunction("DateDiff", (string interval, string from, string to) => DateDiff(interval, from, to));
             CreateFunction("Date", () => DateTime.Today.ToString(JetSql.DateFormat, CultureInfo.InvariantCulture));
+        }
 
+        public override void Open()
+        {
+            base.Open();
             AttachedDatabases.Clear();
             using (SqliteCommand command = CreateCommand())
             {
