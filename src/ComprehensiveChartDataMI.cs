@@ -61,7 +61,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
             StringBuilder vmpJoinPart = new StringBuilder();
             StringBuilder vmpsJoinPart = new StringBuilder();
             StringBuilder ncJoinPart = new StringBuilder();
-            IDbConnection connection = null; ;
+            IDbConnection connection = null;
             DataTable dataTableMemberGroup;
             
             try

@@ -252,7 +252,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 }
                 else
                 {
-                    connection = (IDbConnection)gConnection;
+                    connection = gConnection;
                     dataLib.DataSourceKey = "VMGSys_OleDB";
                 }
 

@@ -90,7 +90,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
 
                 // The name of the temp database from config. It is wrapped in brackets in every
                 // temp table name, so a missing setting gives names that start with "[]".
-                tempDBStr = System.Configuration.ConfigurationManager.AppSettings["TempDBPath"]; ;
+                tempDBStr = System.Configuration.ConfigurationManager.AppSettings["TempDBPath"];
 
                 tempTableAgencyDataView = (DataView)processParameters.Item("TempAgencyTable").Value;
                 tempTableBranchDataView = (DataView)processParameters.Item("TempBranchTable").Value;

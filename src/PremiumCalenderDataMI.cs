@@ -76,25 +76,25 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
             {
                 dbConnection = datalib.GetConnection();
 
-                tmAgencyView = (System.Data.DataView)(object)processParameters.Item("TempAgencyTable").Value;
-                tmBranchView = (System.Data.DataView)(object)processParameters.Item("TempBranchTable").Value;
-                tmSaleChannelView = (System.Data.DataView)(object)processParameters.Item("TempSaleChnlTable").Value;
-                tmInsurerView = (System.Data.DataView)(object)processParameters.Item("TempInsurerTable").Value;
-                tmCustomerGrpView = (System.Data.DataView)(object)processParameters.Item("TempCustomerGroupTable").Value;
-                tmPolicyholderView = (System.Data.DataView)(object)processParameters.Item("TempPolicyHolderTable").Value;
+                tmAgencyView = (System.Data.DataView)processParameters.Item("TempAgencyTable").Value;
+                tmBranchView = (System.Data.DataView)processParameters.Item("TempBranchTable").Value;
+                tmSaleChannelView = (System.Data.DataView)processParameters.Item("TempSaleChnlTable").Value;
+                tmInsurerView = (System.Data.DataView)processParameters.Item("TempInsurerTable").Value;
+                tmCustomerGrpView = (System.Data.DataView)processParameters.Item("TempCustomerGroupTable").Value;
+                tmPolicyholderView = (System.Data.DataView)processParameters.Item("TempPolicyHolderTable").Value;
 
              
                 commonLibAccessDAL = new CommonLibMI(datalib);
 
                 tempFolderPath = ConfigurationManager.AppSettings["TempDBPath"];
 
-                iSMembIncl = (bool)(object)processParameters.Item("IncludeRecord").Value;
-                bShowLapsed = (bool)(object)processParameters.Item("IncludeLapsed").Value;
-                bShowLicData = (bool)(object)processParameters.Item("ShowLicData").Value;
+                iSMembIncl = (bool)processParameters.Item("IncludeRecord").Value;
+                bShowLapsed = (bool)processParameters.Item("IncludeLapsed").Value;
+                bShowLicData = (bool)processParameters.Item("ShowLicData").Value;
 
                 // The financial year runs from 1 April of fiyear to 31 March of the next year; for
                 // fiyear 2020 the window is 01/Apr/2020 to 31/Mar/2021.
-                int fiyear = (int)(object)processParameters.Item("FinancialYear").Value;
+                int fiyear = (int)processParameters.Item("FinancialYear").Value;
 
                 // Agencies are split by source system: non-VMPro rows give numeric ids for the MI
                 // query, VMPro rows give quoted codes for the VMPro query. The trailing comma of

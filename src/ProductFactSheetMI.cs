@@ -74,7 +74,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 //create the new table with the filtered Insurer's ids and send back the table name inorder
                 //to use the same table in the next queries.
 
-                DataView productTable = (DataView)(object)processParameters.Item("TempProductTable").Value;
+                DataView productTable = (DataView)processParameters.Item("TempProductTable").Value;
 
                 // Both filter views are dereferenced without a null check, so the caller must
                 // supply them, even if they are empty.
@@ -85,7 +85,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 }
 
 
-                insuranceTable = (DataView)(object)processParameters.Item("TempInsurerTable").Value;
+                insuranceTable = (DataView)processParameters.Item("TempInsurerTable").Value;
 
                 if (insuranceTable.Count > 0)
                 {
