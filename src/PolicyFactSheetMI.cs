@@ -68,7 +68,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
             string agencyIn="";
             string sqlQuery;
             string whereClause = "";
-            string tempTableStr, tempTableStr1, tempTableStr2, tempTableStr3, tempTableStr4, tempTableStr5;
+            string branchTableName, saleChnlTableName, insurerTableName, customerTableName, policyTableName, fundIdTableName;
             string tempDBStr;
             DataView tempTableAgencyDataView = null;
             DataView tempTableBranchDataView = null;
@@ -125,7 +125,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 }
                 if (tempTableBranchDataView != null && tempTableBranchDataView.Count != 0)
                 {
-                    tempTableStr = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempSaleChnlBranch", tempTableBranchDataView, "LookUpID");
+                    branchTableName = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempSaleChnlBranch", tempTableBranchDataView, "LookUpID");
                     // Each filter adds one "(" here and one ")" at the end of its join text. This
                     // keeps the Access-style nested INNER JOINs balanced, whatever mix of filters
                     // is present.
@@ -136,13 +136,13 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 }
                 if (tempTableSaleChnlDataView != null && tempTableSaleChnlDataView.Count != 0)
                 {
-                    tempTableStr1 = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempSalesChannel", tempTableSaleChnlDataView, "LookUpID");
+                    saleChnlTableName = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempSalesChannel", tempTableSaleChnlDataView, "LookUpID");
                     joinClause.Append("(");
                     joinProdClause.Append(" INNER JOIN [" + tempDBStr + "].TempSalesChannel as TS ON S.SaleChanID = TS.IDFld)");
                 }
                 if (tempTableInsurerDataView != null && tempTableInsurerDataView.Count > 0)
                 {
-                    tempTableStr2 = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempInsurer", tempTableInsurerDataView, "LookupId");
+                    insurerTableName = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempInsurer", tempTableInsurerDataView, "LookupId");
                     joinClause.Append("(");
                     joinProdClause.Append(" INNER JOIN [" + tempDBStr + "].TempInsurer TI ON P.InsuId = TI.IDFld)");
                 }
@@ -152,7 +152,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 // filter also limits the customer telephone queries, through joinCustClause.
                 if (dtGroup != null && dtGroup.Rows.Count > 0)
                 {
-                    tempTableStr3 = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempCustomer", dtGroup, "MembId");
+                    customerTableName = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempCustomer", dtGroup, "MembId");
                     joinClause.Append("(");
                     joinProdClause.Append(" INNER JOIN [" + tempDBStr + "].TempCustomer TC ON P.MembId = TC.IDFld)");
                     // This uses alias A, which is the UCGrouDeta alias inside the telephone
@@ -166,7 +166,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                     string[] PolInskeys = new string[] { "PolicyNo","InsuId"};
                     // Policies are keyed on both policy number and insurer, because one policy
                     // number can appear under more than one insurer.
-                    tempTableStr4 = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempPolicyTable", tempTablePolicyDataView, PolInskeys);
+                    policyTableName = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempPolicyTable", tempTablePolicyDataView, PolInskeys);
 
                     joinClause.Append("(");
                     joinProdClause.Append(" INNER JOIN [" + tempDBStr + "].TempPolicyTable TP ON (P.PoliNumb = TP.[PolicyNo] AND P.InsuId=TP.[InsuId]))");
@@ -362,7 +362,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 joinProdClause.Length = 0;
                 // The temp table is built from the distinct funds found above. This limits the
                 // latest NAV lookup to funds that appear in the selected transactions.
-                tempTableStr5 = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempFundIdTable", reUniqueFundID.DefaultView, "FundID");
+                fundIdTableName = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempFundIdTable", reUniqueFundID.DefaultView, "FundID");
                 joinProdClause.Append(" INNER JOIN [" + tempDBStr + "].TempFundIdTable as C ON outTable.FundID = C.IDFld ");
 
                 sbQuery.Append("Select outTable.*  from (  ");

@@ -43,8 +43,8 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
         {
             // declare Data Table & View to store temp data
             System.Data.DataSet dsPremCalenData;
-            System.Data.DataTable tmLICDataTable = null;
-            System.Data.DataTable tmInstDataTable = null;
+            System.Data.DataTable tmMIDataTable = null;
+            System.Data.DataTable tmVMProDataTable = null;
             System.Data.DataTable tmCustomerGroupTable = null;
             System.Data.DataView tmAgencyView = null;
             System.Data.DataView tmBranchView = null;
@@ -59,7 +59,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
             string cmSalesChannelTableName = "";
             string tmCustSummTableName = "";
             string tmInsuranceCompTableName = "";
-            bool fullProductionMgmt = false;
+            bool isCustomerFiltered = false;
             bool iSMembIncl = false;
 
             string tagencies = "";
@@ -201,7 +201,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
 
 
                 // Customer groups and individual policyholders are merged into one member table.
-                // Either list alone is enough to add the customer join, and fullProductionMgmt
+                // Either list alone is enough to add the customer join, and isCustomerFiltered
                 // makes the VMPro query reuse the same temp table.
                 if ((tmCustomerGrpView != null && tmCustomerGrpView.Count != 0) || (tmPolicyholderView != null && tmPolicyholderView.Count != 0))
                 {
@@ -210,7 +210,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                     tmCustSummTableName = commonLibAccessDAL.CreateTempTable(dbConnection, "[" + tempFolderPath + "].TempCustomer", tmCustomerGroupTable, "MembId");
                     cmTableJoins.Append("(");
                     cmJoinsCondn.Append(" INNER JOIN [" + tempFolderPath + "].TempCustomer as TC ON M.MembId = TC.IDFld)");
-                    fullProductionMgmt = true;
+                    isCustomerFiltered = true;
                 }
 
                 //Product Type Status
@@ -268,7 +268,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
 
 
 
-                tmLICDataTable = datalib.GetDataTable(dbConnection, sqlFilter.ToString(), "PremCalenData");
+                tmMIDataTable = datalib.GetDataTable(dbConnection, sqlFilter.ToString(), "PremCalenData");
 
 
                 #region Vmpro Data
@@ -276,7 +276,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
 
                 //create a new DataSet
                 dsPremCalenData = new System.Data.DataSet("REpremCalenDataSet");
-                dsPremCalenData.Tables.Add(tmLICDataTable);
+                dsPremCalenData.Tables.Add(tmMIDataTable);
 
                 // The VMPro query uses character status codes with the same optional exclusions as
                 // the MI codes above, and produces the same columns so the two tables line up.
@@ -302,7 +302,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                     sqlFilter.Append("A.Premium as InstPrem,A.Term,A.PremTerm,A.PaymMode,A.PremMont,A.FUPDate as [DueDate]");
                     sqlFilter.Append(" FROM vwLicPolicyDetails A ");
 
-                    if (fullProductionMgmt)
+                    if (isCustomerFiltered)
                     {
                         sqlFilter.Append(" INNER JOIN [" + tempFolderPath + "].TempCustomer AS C ON A.MembId = C.IDFld");
                     }
@@ -330,8 +330,8 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                     // in the MI query.
                     sqlFilter.Append(" And A.Status NOT IN (" + tmpStatus + ")");
 
-                    tmInstDataTable = datalib.GetDataTable(dbConnection, sqlFilter.ToString(), "PremCalenDataVmpro");
-                    dsPremCalenData.Tables.Add(tmInstDataTable);
+                    tmVMProDataTable = datalib.GetDataTable(dbConnection, sqlFilter.ToString(), "PremCalenDataVmpro");
+                    dsPremCalenData.Tables.Add(tmVMProDataTable);
 
                 }
 

@@ -57,7 +57,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
             string insuTableName;
             string prodTableName, prodInString = "", prodInSelect = "";
             string brochurePath = "";
-            DataTable dtProductDetail, dtProductDetail1, dtProductDetail2, dtProductDetail3, dtProductDetail4, dtProductDetail5, dtProductDetail6, dtCashFlowRuleID, dtCashFlowData;
+            DataTable dtProductDetail, dtProductGroup, dtFundData, dtPremModesData, dtProdAddiInfoData, dtRiderData, dtPremiumAllocationCharges, dtCashFlowRuleID, dtCashFlowData;
             System.Text.StringBuilder sqlFilter = new System.Text.StringBuilder();
             try
             {
@@ -152,8 +152,8 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 sqlFilter.Append("SELECT P.ProdID, G.ProdGrouName ");
                 sqlFilter.Append("FROM (SXProdGrouMast G INNER JOIN UXProdGrouNameMapp P ON G.ProdGrouID = P.ProdGrouID)");
                 sqlFilter.Append(prodInString);
-                dtProductDetail1 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "ProductGroup");
-                dsFactSheetData.Tables.Add(dtProductDetail1);
+                dtProductGroup = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "ProductGroup");
+                dsFactSheetData.Tables.Add(dtProductGroup);
 
                 sqlFilter.Length = 0;
                 sqlFilter.Append("SELECT P.ProdID, P.FundID, F.FundName, '' AS FundDesc, M.CharStarDate,M.CharEndDate, ");
@@ -164,8 +164,8 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 sqlFilter.Append("LEFT JOIN [SELECT * FROM UXFundManaChar WHERE #" + DateTime.Today.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# ");
                 sqlFilter.Append("BETWEEN CharStarDate AND CharEndDate]. AS M ON (P.FundID = M.FundID AND P.ProdID = M.ProdID))");
                 sqlFilter.Append(prodInString);
-                dtProductDetail2 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "FundData");
-                dsFactSheetData.Tables.Add(dtProductDetail2);
+                dtFundData = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "FundData");
+                dsFactSheetData.Tables.Add(dtFundData);
 
                 sqlFilter.Length = 0;
 
@@ -181,22 +181,22 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
 
 
                 sqlFilter.Append(prodInString +" ORDER BY P.ProdId,M.Sequence");
-                dtProductDetail3 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "PremModesData");
-                dsFactSheetData.Tables.Add(dtProductDetail3);
+                dtPremModesData = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "PremModesData");
+                dsFactSheetData.Tables.Add(dtPremModesData);
 
                 sqlFilter.Length = 0;
                 sqlFilter.Append("SELECT P.AddiInfoID, P.ProdID, P.ColuName, P.DataType, P.MaxValu ");
                 sqlFilter.Append("FROM UXProdAddiInfo P");
                 sqlFilter.Append(prodInString);
-                dtProductDetail4 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "ProdAddiInfoData");
-                dsFactSheetData.Tables.Add(dtProductDetail4);
+                dtProdAddiInfoData = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "ProdAddiInfoData");
+                dsFactSheetData.Tables.Add(dtProdAddiInfoData);
 
                 sqlFilter.Length = 0;
                 sqlFilter.Append("SELECT P.ProdID, P.RideID, R.RideShorName, R.RideName ");
                 sqlFilter.Append("FROM (UXRideMast AS R INNER JOIN UXProdRideMapp AS P ON R.RideID = P.RideID)");
                 sqlFilter.Append(prodInString);
-                dtProductDetail5 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "RiderData");
-                dsFactSheetData.Tables.Add(dtProductDetail5);
+                dtRiderData = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "RiderData");
+                dsFactSheetData.Tables.Add(dtRiderData);
 
                 sqlFilter.Length = 0;
                 sqlFilter.Append("SELECT P.ProdID,CharStarDate,CharEndDate,PremFrom,PremTo, TermFrom,TermTo,PPTFrom,PPTTo,");
@@ -208,8 +208,8 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 // covering today's date. The WHERE clause comes after prodInString so the join
                 // stays inside FROM.
                 sqlFilter.Append(" WHERE #" + DateTime.Today.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# BETWEEN P.CharStarDate AND P.CharEndDate");
-                dtProductDetail6 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "PremiumAllocationCharges");
-                dsFactSheetData.Tables.Add(dtProductDetail6);
+                dtPremiumAllocationCharges = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "PremiumAllocationCharges");
+                dsFactSheetData.Tables.Add(dtPremiumAllocationCharges);
 
                 sqlFilter.Length = 0;
                 sqlFilter.Append("SELECT P.ProdID,CharStarDate,CharEndDate,P.Mode,P.PaymMode,SumFrom,SumTo,PremFrom,PremTo,");
@@ -218,8 +218,8 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 sqlFilter.Append("INNER JOIN UXInsuMast I ON PR.InsuID = I.InsuID) ");
                 sqlFilter.Append(prodInString);
                 sqlFilter.Append(" WHERE #" + DateTime.Today.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# BETWEEN P.CharStarDate AND P.CharEndDate");
-                DataTable dtProductDetail7 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "PolicyAdminCharges");
-                dsFactSheetData.Tables.Add(dtProductDetail7);
+                DataTable dtPolicyAdminCharges = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "PolicyAdminCharges");
+                dsFactSheetData.Tables.Add(dtPolicyAdminCharges);
 
                 sqlFilter.Length = 0;
                 sqlFilter.Append("SELECT P.ProdID,CharStarDate,CharEndDate,Age,P.PaymMode,MaleChar,FemaChar,");
@@ -230,8 +230,8 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 sqlFilter.Append(prodInString + " WHERE P.Remark = 'A'");
 
                 sqlFilter.Append(" AND #" + DateTime.Today.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# BETWEEN P.CharStarDate AND P.CharEndDate");
-                DataTable dtProductDetail8 = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "MortalityCharges");
-                dsFactSheetData.Tables.Add(dtProductDetail8);
+                DataTable dtMortalityCharges = dataLib.GetDataTable(dbConnection, sqlFilter.ToString(), "MortalityCharges");
+                dsFactSheetData.Tables.Add(dtMortalityCharges);
 
                 sqlFilter.Length = 0;
                 sqlFilter.Append("SELECT P.CashFlowRuleId, P.CashFlowRuleName, P.ProdId ");
