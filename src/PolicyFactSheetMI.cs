@@ -206,8 +206,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
                 sbQuery.Append("SELECT C.CombDesc, D.ListFielText, D.BounColuText FROM SXCombMast as C");
                 sbQuery.Append(" INNER JOIN SXCombDeta as D ON C.CombID = D.CombID");
                 // One lookup table holds all display texts (nominee types, statuses, modes and
-                // relations), keyed by CombDesc. The blank placeholder columns in the later
-                // queries are presumably filled from it.
+                // relations), keyed by CombDesc.
                 sbQuery.Append(" WHERE C.CombDesc In ('Nominee Types','Policy Status','Premium Modes','Payment Modes','CashFlow Types')");
                 sbQuery.Append(" UNION Select 'Nominee Relation' as CombDesc, Relation as ListFielText, RelaId as BounColuText from vwRelations");
                 modesDataTable = dataLib.GetDataTable(connection, sbQuery.ToString(), "AllModesData");

@@ -19,7 +19,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
     {
 
         /// <summary>
-        /// Declared but not referenced in the code shown.
+        /// Not referenced in this class.
         /// </summary>
         private enum ReportType : byte
         {
