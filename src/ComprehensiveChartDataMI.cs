@@ -49,7 +49,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
             string policyFUPStatuses = "";
             string cashFlowDate = "";
             string tempTableName = "";
-            string srTableName = "";
+            string branchTableName = "";
             string tempDBPath = "";
             string fundIdTableName = "";
 
@@ -111,7 +111,7 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
 
                 if (branView != null && branView.Count != 0)
                 {
-                    srTableName = commonLibAccessDAL.CreateTempTable(connection, "[" + tempDBPath + "].TempSaleChnlBranch", branView, "LookUpID");
+                    branchTableName = commonLibAccessDAL.CreateTempTable(connection, "[" + tempDBPath + "].TempSaleChnlBranch", branView, "LookUpID");
                     psJoinPart.Append("(");
                     pscJoinPart.Append(" INNER JOIN [" + tempDBPath + "].TempSaleChnlBranch as TB ON SB.BranID = TB.IDFld)");
                     vmpJoinPart.Append("(");

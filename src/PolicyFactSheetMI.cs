@@ -163,10 +163,10 @@ namespace Bralerio.AppServices.DataAccess.AccessDAL.VMGold.MF
 
                 if (tempTablePolicyDataView != null && tempTablePolicyDataView.Count > 0)
                 {          
-                    string[] PolInskeys = new string[] { "PolicyNo","InsuId"};
+                    string[] policyInsurerKeys = new string[] { "PolicyNo","InsuId"};
                     // Policies are keyed on both policy number and insurer, because one policy
                     // number can appear under more than one insurer.
-                    policyTableName = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempPolicyTable", tempTablePolicyDataView, PolInskeys);
+                    policyTableName = commonLib.CreateTempTable(connection, "[" + tempDBStr + "].TempPolicyTable", tempTablePolicyDataView, policyInsurerKeys);
 
                     joinClause.Append("(");
                     joinProdClause.Append(" INNER JOIN [" + tempDBStr + "].TempPolicyTable TP ON (P.PoliNumb = TP.[PolicyNo] AND P.InsuId=TP.[InsuId]))");
